@@ -97,6 +97,7 @@ namespace NumericUpDownRegion
 			base.Size = ControlSize;
 
 			ButtonPressedTimer.Elapsed += UpdateOnButtonPressed;
+			MouseWheelTimer.Elapsed += ResetAfterMouseWheel;
 		}
 
 		public NumericUpDownCanvas(NumericUpDownCanvas region) : base(region)
@@ -119,6 +120,7 @@ namespace NumericUpDownRegion
 
 			// Each instance owns its timer, so the copy hooks its own.
 			ButtonPressedTimer.Elapsed += UpdateOnButtonPressed;
+			MouseWheelTimer.Elapsed += ResetAfterMouseWheel;
 		}
 
 		public override RegionBase Clone()
@@ -396,6 +398,9 @@ namespace NumericUpDownRegion
 					ButtonEvent &= ~ButtonEvents.MouseWheelIncrease;
 				}
 
+				// Each notch restarts the 500 ms wait after which the wheel flag clears.
+				MouseWheelTimer.Stop();
+				MouseWheelTimer.Start();
 				UpdateValue();
 			}
 		}
@@ -404,6 +409,13 @@ namespace NumericUpDownRegion
 		{
 			ButtonHover = Buttons.None;
 			ButtonEvent = ButtonEvents.None;
+		}
+
+		public void ResetAfterMouseWheel(object sender, ElapsedEventArgs e)
+		{
+			MouseWheelTimer.Stop();
+			ResetButtonAttributes();
+			Invalidate();
 		}
 
 		public void UpdateOnButtonPressed(object sender, ElapsedEventArgs e)

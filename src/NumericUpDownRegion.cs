@@ -22,5 +22,38 @@ namespace NumericUpDownRegion
 		{
 			return new NumericUpDownRegion(this);
 		}
+
+		public override void OnMouseMove(MouseEventArgs e)
+		{
+			base.OnMouseMove(e);
+			CheckHover(e);
+		}
+
+		public override void OnMouseWheel(MouseEventArgs e)
+		{
+			base.OnMouseWheel(e);
+			UpdateOnMouseWheel(e.Delta);
+		}
+
+		public override void OnMouseLeave(EventArgs e)
+		{
+			base.OnMouseLeave(e);
+			ResetButtonAttributes();
+			Invalidate();
+		}
+
+		public override void OnGotFocus(EventArgs e)
+		{
+			base.OnGotFocus(e);
+			IsFocused = true;
+			Invalidate();
+		}
+
+		public override void OnLostFocus(EventArgs e)
+		{
+			base.OnLostFocus(e);
+			IsFocused = false;
+			Invalidate();
+		}
 	}
 }

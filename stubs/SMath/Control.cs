@@ -90,6 +90,26 @@ namespace SMath.Control
 		{
 		}
 
+		public virtual void OnMouseMove(MouseEventArgs e)
+		{
+		}
+
+		public virtual void OnMouseWheel(MouseEventArgs e)
+		{
+		}
+
+		public virtual void OnMouseLeave(EventArgs e)
+		{
+		}
+
+		public virtual void OnGotFocus(EventArgs e)
+		{
+		}
+
+		public virtual void OnLostFocus(EventArgs e)
+		{
+		}
+
 		protected virtual void Resize()
 		{
 		}
