@@ -112,6 +112,7 @@ namespace NumericUpDownRegion
 			DecimalPlaces = int.Parse(region.DecimalPlaces.ToString());
 			Increment = decimal.Parse(region.Increment.ToString());
 			Text = (string) region.Text.Clone();
+			ValueSF = (StringFormat) region.ValueSF.Clone();
 			ControlSize = new Size(region.ControlSize.Width, region.ControlSize.Height);
 			ClickZoneDown = new RectangleF(region.ClickZoneDown.Location, region.ClickZoneDown.Size);
 			ClickZoneUp = new RectangleF(region.ClickZoneUp.Location, region.ClickZoneUp.Size);
@@ -266,12 +267,9 @@ namespace NumericUpDownRegion
 					ButtonPressedTimer.Interval = 1000;
 				}
 			}
-			else
-			{
-				// Timer not running means the press missed both buttons, so only a redraw is
-				// needed.
-				Invalidate();
-			}
+
+			// Redraw in either case, so a released button no longer shows pressed.
+			Invalidate();
 		}
 
 		public void UpdateValue()

@@ -156,8 +156,8 @@ namespace NumericUpDownRegion.Tests
 
 			var copy = Assert.IsType<NumericUpDownRegion>(region.Clone());
 			copy.PrePainter();
-			Assert.Equal(new object[] { 2m, 7m, true, 1m, true, 1, 2m, "\u20092.0\u2009", region.Size },
-				new object[] { copy.Value, copy.MaxValue, copy.UseMaxValue, copy.MinValue, copy.UseMinValue, copy.DecimalPlaces, copy.Increment, copy.Text, copy.Size });
+			Assert.Equal(new object[] { 2m, 7m, true, 1m, true, 1, 2m, "\u20092.0\u2009", region.Size, StringAlignment.Center },
+				new object[] { copy.Value, copy.MaxValue, copy.UseMaxValue, copy.MinValue, copy.UseMinValue, copy.DecimalPlaces, copy.Increment, copy.Text, copy.Size, copy.ValueSF.LineAlignment });
 
 			Click(copy, Up);
 			Click(copy, Up);
