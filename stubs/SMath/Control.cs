@@ -1,5 +1,5 @@
 // Stand-in for the SMath Studio host (no registry serves it): the menu and region types of
-// SMath.Control that the plug-in uses.
+// SMath.Control that the plug-in uses. The worksheet (Worksheet.cs) calls the region hooks.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -58,6 +58,9 @@ namespace SMath.Control
 	/// </summary>
 	public abstract class RegionBase
 	{
+		internal Worksheet Sheet;
+		internal Point Location;
+
 		protected RegionBase(SessionProfile sessionProfile)
 		{
 			SessionProfile = sessionProfile;
@@ -120,9 +123,11 @@ namespace SMath.Control
 			Resize();
 		}
 
-		/// <summary>Redraws the region's place on the worksheet.</summary>
+		/// <summary>Redraws the region's place on the worksheet; safe from any thread.</summary>
 		public void Invalidate()
 		{
+			if (Sheet != null)
+				Sheet.Redraw(this);
 		}
 	}
 
