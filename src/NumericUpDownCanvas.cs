@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.Threading;
 using System.Timers;
 using SMath.Control;
 using SMath.Manager;
@@ -35,10 +36,11 @@ namespace NumericUpDownRegion
 		/// <summary>
 		/// First repeat comes 1000 ms after press. UpdateOnButtonPressed then drops the interval to
 		/// 50 ms, and release or leaving the buttons restores 1000 ms. Elapsed is raised on a
-		/// thread-pool thread, not the UI thread.
+		/// thread-pool thread; OnRegionThread hands each tick to the thread that made the region.
 		/// </summary>
 		private Timer ButtonPressedTimer = new Timer(1000);
 		private Timer MouseWheelTimer = new Timer(500);
+		private readonly SynchronizationContext RegionContext = SynchronizationContext.Current;
 
 		public decimal Value { get; set; }
 
@@ -96,8 +98,8 @@ namespace NumericUpDownRegion
 
 			base.Size = ControlSize;
 
-			ButtonPressedTimer.Elapsed += UpdateOnButtonPressed;
-			MouseWheelTimer.Elapsed += ResetAfterMouseWheel;
+			ButtonPressedTimer.Elapsed += (sender, e) => OnRegionThread(UpdateOnButtonPressed, sender, e);
+			MouseWheelTimer.Elapsed += (sender, e) => OnRegionThread(ResetAfterMouseWheel, sender, e);
 		}
 
 		public NumericUpDownCanvas(NumericUpDownCanvas region) : base(region)
@@ -120,8 +122,8 @@ namespace NumericUpDownRegion
 			Size = new Size(ControlSize.Width, ControlSize.Height);
 
 			// Each instance owns its timer, so the copy hooks its own.
-			ButtonPressedTimer.Elapsed += UpdateOnButtonPressed;
-			MouseWheelTimer.Elapsed += ResetAfterMouseWheel;
+			ButtonPressedTimer.Elapsed += (sender, e) => OnRegionThread(UpdateOnButtonPressed, sender, e);
+			MouseWheelTimer.Elapsed += (sender, e) => OnRegionThread(ResetAfterMouseWheel, sender, e);
 		}
 
 		public override RegionBase Clone()
@@ -224,7 +226,7 @@ namespace NumericUpDownRegion
 
 			// Click zones are kept right-aligned in control coordinates, so they follow width
 			// changes. At width 102 both start at x = 78.
-			ClickZoneDown.Location = new PointF(ControlSize.Width - 20 - (FrameWidth + FrameBorder), 10 + (FrameWidth + 2 * FrameBorder));
+			ClickZoneDown.Location = new PointF(ControlSize.Width - 20 - (FrameWidth + FrameBorder), 10 + (FrameWidth + FrameBorder));
 			ClickZoneUp.Location = new PointF(ControlSize.Width - 20 - (FrameWidth + FrameBorder), (FrameWidth + FrameBorder));
 	
 			base.Resize();
@@ -416,8 +418,20 @@ namespace NumericUpDownRegion
 			Invalidate();
 		}
 
+		private void OnRegionThread(ElapsedEventHandler handler, object sender, ElapsedEventArgs e)
+		{
+			if (RegionContext != null)
+				RegionContext.Post(state => handler(sender, e), null);
+			else
+				handler(sender, e);
+		}
+
 		public void UpdateOnButtonPressed(object sender, ElapsedEventArgs e)
 		{
+			// A tick that was already on its way when the button was released does nothing.
+			if (!ButtonPressedTimer.Enabled)
+				return;
+
 			UpdateValue();
 
 			// Only the first tick waits 1000 ms; later ticks repeat at 50 ms, about 20 steps a

@@ -1,3 +1,4 @@
+using System.Collections.Concurrent;
 using System.Drawing;
 using System.Threading;
 using System.Windows.Forms;
@@ -62,6 +63,34 @@ namespace NumericUpDownRegion.Tests
 			Thread.Sleep(400);
 			Assert.Equal(released - 1, region.Value);
 			region.OnMouseUp(At(Down));
+
+			// Repeats run on the thread that placed the region, when its context runs them.
+			var context = new QueueContext();
+			SynchronizationContext.SetSynchronizationContext(context);
+			var held = Place();
+			held.OnMouseMove(At(Up));
+			held.OnMouseDown(At(Up));
+			Thread.Sleep(1200);
+			Assert.Equal(1, held.Value);
+			context.RunPosted();
+			Assert.Equal(2, held.Value);
+			held.OnMouseUp(At(Up));
+		}
+
+		private class QueueContext : SynchronizationContext
+		{
+			private readonly ConcurrentQueue<System.Action> posted = new ConcurrentQueue<System.Action>();
+
+			public override void Post(SendOrPostCallback callback, object state)
+			{
+				posted.Enqueue(() => callback(state));
+			}
+
+			public void RunPosted()
+			{
+				while (posted.TryDequeue(out var action))
+					action();
+			}
 		}
 
 		[Fact]
