@@ -87,7 +87,7 @@ namespace SMath.Control
 
 		internal void Redraw(RegionBase region)
 		{
-			// Regions redraw from timer threads too, so the call goes through the window's thread.
+			// A region may ask from any thread, so the call goes through the window's thread.
 			if (IsHandleCreated)
 				BeginInvoke((Action)(() => Invalidate(new Rectangle(0, region.Location.Y, ClientSize.Width, region.Size.Height))));
 		}
