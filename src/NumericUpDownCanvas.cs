@@ -106,13 +106,13 @@ namespace NumericUpDownRegion
 		{
 			// Copies each setting from the source region. The source's Text must be non-null for
 			// Clone.
-			Value = decimal.Parse(region.Value.ToString());
-			MaxValue = decimal.Parse(region.MaxValue.ToString());
-			UseMaxValue = bool.Parse(region.UseMaxValue.ToString());
-			MinValue = decimal.Parse(region.MinValue.ToString());
-			UseMinValue = bool.Parse(region.UseMinValue.ToString());
-			DecimalPlaces = int.Parse(region.DecimalPlaces.ToString());
-			Increment = decimal.Parse(region.Increment.ToString());
+			Value = region.Value;
+			MaxValue = region.MaxValue;
+			UseMaxValue = region.UseMaxValue;
+			MinValue = region.MinValue;
+			UseMinValue = region.UseMinValue;
+			DecimalPlaces = region.DecimalPlaces;
+			Increment = region.Increment;
 			Text = (string) region.Text.Clone();
 			ValueSF = (StringFormat) region.ValueSF.Clone();
 			ControlSize = new Size(region.ControlSize.Width, region.ControlSize.Height);
