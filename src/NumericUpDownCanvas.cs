@@ -115,11 +115,11 @@ namespace NumericUpDownRegion
 			Increment = region.Increment;
 			Text = (string) region.Text.Clone();
 			ValueSF = (StringFormat) region.ValueSF.Clone();
-			ControlSize = new Size(region.ControlSize.Width, region.ControlSize.Height);
-			ClickZoneDown = new RectangleF(region.ClickZoneDown.Location, region.ClickZoneDown.Size);
-			ClickZoneUp = new RectangleF(region.ClickZoneUp.Location, region.ClickZoneUp.Size);
+			ControlSize = region.ControlSize;
+			ClickZoneDown = region.ClickZoneDown;
+			ClickZoneUp = region.ClickZoneUp;
 
-			Size = new Size(ControlSize.Width, ControlSize.Height);
+			Size = ControlSize;
 
 			// Each instance owns its timer, so the copy hooks its own.
 			ButtonPressedTimer.Elapsed += (sender, e) => OnRegionThread(UpdateOnButtonPressed, sender, e);
@@ -222,7 +222,7 @@ namespace NumericUpDownRegion
 
 		protected override void Resize()
 		{
-			Size = new Size(ControlSize.Width, ControlSize.Height);
+			Size = ControlSize;
 
 			// Click zones are kept right-aligned in control coordinates, so they follow width
 			// changes. At width 102 both start at x = 78.
@@ -325,7 +325,7 @@ namespace NumericUpDownRegion
 			// Re-layout only when the width changed; the height never differs.
 			if (Size.Width != ControlSize.Width)
 			{
-				Size = new Size(ControlSize.Width, ControlSize.Height);
+				Size = ControlSize;
 				PrePainter();
 			}
 
