@@ -173,7 +173,7 @@ namespace NumericUpDownRegion
 					e.Graphics.FillRectangle(new SolidBrush(ButtonStatusDownColor), GlossyPartUp);
 					e.Graphics.DrawImage(Resources.up_white, GlossyPartUp.Location);
 				}
-				else if (IsFocused && ButtonHover == Buttons.Up)
+				else if (ButtonHover == Buttons.Up)
 				{
 					e.Graphics.FillRectangle(new SolidBrush(ButtonStatusHoverColor), GlossyPartUp);
 					e.Graphics.DrawImage(Resources.up_black, GlossyPartUp.Location);
@@ -200,7 +200,7 @@ namespace NumericUpDownRegion
 					e.Graphics.FillRectangle(new SolidBrush(ButtonStatusDownColor), GlossyPartDown);
 					e.Graphics.DrawImage(Resources.down_white, GlossyPartDown.Location);
 				}
-				else if (IsFocused && ButtonHover == Buttons.Down)
+				else if (ButtonHover == Buttons.Down)
 				{
 					e.Graphics.FillRectangle(new SolidBrush(ButtonStatusHoverColor), GlossyPartDown);
 					e.Graphics.DrawImage(Resources.down_black, GlossyPartDown.Location);
