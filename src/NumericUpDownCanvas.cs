@@ -367,7 +367,6 @@ namespace NumericUpDownRegion
 				}
 
 				if((ButtonEvent & ButtonEvents.MouseDown) == ButtonEvents.MouseDown && ((ButtonEvent & ButtonEvents.MouseWheelDecrease) != ButtonEvents.MouseWheelDecrease) && ((ButtonEvent & ButtonEvents.MouseWheelIncrease) != ButtonEvents.MouseWheelIncrease))
-
 					if (ButtonPressedTimer.Interval != 1000)
 					{
 						ButtonPressedTimer.Interval = 1000;
