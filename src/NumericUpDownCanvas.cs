@@ -161,8 +161,8 @@ namespace NumericUpDownRegion
 
 			// Text area leaves 21 px at the right for the buttons. At width 102: 102 - 21 -
 			// 2*(3+1) = 73 wide.
-			RectangleF TextBackgroundColor = new RectangleF(e.ClipRectangle.X + (FrameWidth + FrameBorder), e.ClipRectangle.Y + (FrameWidth + FrameBorder), (InnerBounds.Width - 21) - 2 * (FrameWidth + FrameBorder), 19);
-			e.Graphics.FillRectangle(new SolidBrush(TextBgColor), TextBackgroundColor);
+			RectangleF TextArea = new RectangleF(e.ClipRectangle.X + (FrameWidth + FrameBorder), e.ClipRectangle.Y + (FrameWidth + FrameBorder), (InnerBounds.Width - 21) - 2 * (FrameWidth + FrameBorder), 19);
+			e.Graphics.FillRectangle(new SolidBrush(TextBgColor), TextArea);
 
 			RectangleF GlossyPartUp = new RectangleF(e.ClipRectangle.Right - 20 - (FrameWidth + FrameBorder), e.ClipRectangle.Y + (FrameWidth + FrameBorder), 20, 9);
 			if (IsFocused)
@@ -217,7 +217,7 @@ namespace NumericUpDownRegion
 				e.Graphics.DrawImage(Resources.down_black, GlossyPartDown.Location);
 			}
 
-			e.Graphics.DrawString(Text, ValueFont, new SolidBrush(TextFgColor), TextBackgroundColor, ValueSF);
+			e.Graphics.DrawString(Text, ValueFont, new SolidBrush(TextFgColor), TextArea, ValueSF);
 		}
 
 		protected override void Resize()
